@@ -99,7 +99,7 @@ public class GameController : MonoBehaviour {
 		
 		if(Input.GetMouseButtonDown(0) ) {
 			Vector3 mousePosition = Camera.main.ScreenToWorldPoint( Input.mousePosition);
-			RaycastHit2D[] hit2D = Physics2D.RaycastAll((Vector2) mousePosition, Vector2.zero) ;
+			RaycastHit2D[] hit2D = Physics2D.RaycastAll(mousePosition, Vector2.zero) ;
 			foreach(RaycastHit2D hit in hit2D) {
 				if (hit.collider!=null && hit.collider.gameObject.tag == "GameOverBt") {
 					GameObject obj = hit.collider.gameObject;
@@ -115,7 +115,7 @@ public class GameController : MonoBehaviour {
 			rateBt.transform.localScale = rateScl;
 
 			Vector3 mousePosition = Camera.main.ScreenToWorldPoint( Input.mousePosition);
-			RaycastHit2D[] hit2D = Physics2D.RaycastAll((Vector2) mousePosition, Vector2.zero) ;
+			RaycastHit2D[] hit2D = Physics2D.RaycastAll(mousePosition, Vector2.zero) ;
 			foreach(RaycastHit2D hit in hit2D) {
 				if (hit.collider!=null  && hit.collider.gameObject.tag == "GameOverBt") {
 					if(hit.collider.gameObject == playBt && selectedObj == playBt) {

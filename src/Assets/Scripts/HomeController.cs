@@ -44,7 +44,7 @@ public class HomeController : MonoBehaviour {
 		
 		if(Input.GetMouseButtonDown(0) ) {
 			Vector3 mousePosition = Camera.main.ScreenToWorldPoint( Input.mousePosition);
-			RaycastHit2D[] hit2D = Physics2D.RaycastAll((Vector2) mousePosition, Vector2.zero) ;
+			RaycastHit2D[] hit2D = Physics2D.RaycastAll(mousePosition, Vector2.zero) ;
 			foreach(RaycastHit2D hit in hit2D) {
 				if (hit.collider!=null ) {
 					GameObject obj = hit.collider.gameObject;
@@ -61,7 +61,7 @@ public class HomeController : MonoBehaviour {
 			moreBt.transform.localScale = moreScl;
 
 			Vector3 mousePosition = Camera.main.ScreenToWorldPoint( Input.mousePosition);
-			RaycastHit2D[] hit2D = Physics2D.RaycastAll((Vector2) mousePosition, Vector2.zero) ;
+			RaycastHit2D[] hit2D = Physics2D.RaycastAll(mousePosition, Vector2.zero) ;
 			foreach(RaycastHit2D hit in hit2D) {
 				if (hit.collider!=null ) {
 					if(hit.collider.gameObject == playBt && selectedObj == playBt) {
