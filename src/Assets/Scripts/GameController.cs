@@ -153,8 +153,7 @@ public class GameController : MonoBehaviour {
 		float maxYPos = Mathf.Min(PIPE_MAX_Y_POSSIBLE, n.transform.localPosition.y + PIPE_MAX_Y_DIST);
 		float minYPos = Mathf.Max(PIPE_MIN_Y_POSSIBLE, n.transform.localPosition.y - PIPE_MIN_Y_DIST);
 		float yPos = Random.Range(minYPos, maxYPos); 
-		Vector3 pipePostition = new Vector3(xPos, yPos, 0f);
-		return pipePostition;
+		return new Vector3(xPos, yPos, 0f);
 	}
 	
 	private void updateBackgroundIndex() { 

@@ -38,7 +38,7 @@ public class Params {
 		if(PlayerPrefs.HasKey(SOUND_KEY)) {
 			soundValue = PlayerPrefs.GetInt(SOUND_KEY);
 		}
-		sound = soundValue == 1 ? true : false;
+		sound = soundValue == 1;
 	}
 	
 	public static void saveBestScore() {
