@@ -19,7 +19,7 @@ public class GameController : MonoBehaviour {
 	
 	private GameObject[] pipes;
 	
-	private int headBackgound;
+	private int headBackground;
 	private int tailBackground;
 	private int headPipe;
 	private int tailPipe;
@@ -45,7 +45,7 @@ public class GameController : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		headBackgound = 0;
+		headBackground = 0;
 		tailBackground = backgounds.Length - 1;
 		headPipe = 0;
 		tailPipe = 0;
@@ -84,7 +84,7 @@ public class GameController : MonoBehaviour {
 			camera.transform.Translate(new Vector3(d, 0, 0));
 		}
 		
-		if(player.transform.localPosition.x - backgounds[headBackgound].transform.localPosition.x >= BACKGROUND_MIN_TO_GENERATE) {
+		if(player.transform.localPosition.x - backgounds[headBackground].transform.localPosition.x >= BACKGROUND_MIN_TO_GENERATE) {
 			updateBackground();
 		}
 		
@@ -148,19 +148,19 @@ public class GameController : MonoBehaviour {
 	}
 	
 	private Vector3 randomPos() {
-		GameObject n = pipes[tailPipe];
-		float xPos = n.transform.localPosition.x + Random.Range(PIPE_MIN_X_DIST, PIPE_MAX_X_DIST);
-		float maxYPos = Mathf.Min(PIPE_MAX_Y_POSSIBLE, n.transform.localPosition.y + PIPE_MAX_Y_DIST);
-		float minYPos = Mathf.Max(PIPE_MIN_Y_POSSIBLE, n.transform.localPosition.y - PIPE_MIN_Y_DIST);
+		GameObject lastPipe = pipes[tailPipe];
+		float xPos = lastPipe.transform.localPosition.x + Random.Range(PIPE_MIN_X_DIST, PIPE_MAX_X_DIST);
+		float maxYPos = Mathf.Min(PIPE_MAX_Y_POSSIBLE, lastPipe.transform.localPosition.y + PIPE_MAX_Y_DIST);
+		float minYPos = Mathf.Max(PIPE_MIN_Y_POSSIBLE, lastPipe.transform.localPosition.y - PIPE_MIN_Y_DIST);
 		float yPos = Random.Range(minYPos, maxYPos); 
 		return new Vector3(xPos, yPos, 0f);
 	}
 	
 	private void updateBackgroundIndex() { 
-		headBackgound ++;
+		headBackground ++;
 		tailBackground ++;
-		if(headBackgound > backgounds.Length - 1) {
-			headBackgound = 0;
+		if(headBackground > backgounds.Length - 1) {
+			headBackground = 0;
 		}
 		if(tailBackground > backgounds.Length - 1) {
 			tailBackground = 0;
@@ -168,7 +168,7 @@ public class GameController : MonoBehaviour {
 	}
 	
 	private void updateBackground() {
-		GameObject oldBackground = backgounds[headBackgound];
+		GameObject oldBackground = backgounds[headBackground];
 		GameObject newBackground = backgounds[tailBackground];
 		oldBackground.transform.localPosition = new Vector3(newBackground.transform.localPosition.x + BACKGROUND_DIST_GENERATE
 		, oldBackground.transform.localPosition.y, oldBackground.transform.localPosition.z);

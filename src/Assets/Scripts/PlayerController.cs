@@ -4,7 +4,7 @@ using System.Collections;
 public class PlayerController : MonoBehaviour {
 	
 	private static float MAX_HOLD_TIME = 0.75f;
-	private static float DEFAUTLT_F = 3000;
+	private static float DEFAULT_F = 3000;
 	private static float ADD_F = 11000;
 	
 	private static float SPRING_MAX_X_SCALE = 7f;
@@ -63,7 +63,7 @@ public class PlayerController : MonoBehaviour {
 				}
 			} else if(Input.GetMouseButtonUp(0)) {
 				float d = ADD_F * holdTime/MAX_HOLD_TIME;
-				rigidbody2D.AddForce(direction*(DEFAUTLT_F + d), ForceMode2D.Force);
+				rigidbody2D.AddForce(direction*(DEFAULT_F + d), ForceMode2D.Force);
 				
 				Params.play(jumpSound);
 				
