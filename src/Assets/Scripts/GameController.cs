@@ -52,7 +52,7 @@ public class GameController : MonoBehaviour {
 		
 		pipes = new GameObject[10];
 		pipes[0] = firstPipe;
-		for(int i = 1; i < 10; i ++) {
+		for(int i = 1; i < pipes.Length; i ++) {
 			Vector3 newPos = randomPos();
 			GameObject newPipe = (GameObject) Object.Instantiate(pipePrefab, newPos, pipePrefab.transform.rotation);
 			GameObject newPipeTrigger = newPipe.transform.Find("ContactCollider").gameObject;
